@@ -19,7 +19,7 @@ namespace spazio
         Random random = new Random();
 
         KeyboardState tastiera = new KeyboardState();
-        KeyboardState tastiera2 = new KeyboardState();
+        KeyboardState tastieraPrecedente = new KeyboardState();
 
 
 
@@ -148,7 +148,7 @@ namespace spazio
             nave.posizione.Y += (float)(Math.Sin(nave.direzione) * nave.velocità);
             nave.velocità *= 0.97f;
 
-            if (tastiera.IsKeyDown(Keys.Space) && tastiera2.IsKeyUp(Keys.Space))
+            if (tastiera.IsKeyDown(Keys.Space) && tastieraPrecedente.IsKeyUp(Keys.Space))
             {
                 if (sparo.vivo == false)
                 {
@@ -198,7 +198,7 @@ namespace spazio
 
             if (tutte_morte) this.Exit();
 
-            tastiera2 = tastiera;
+            tastieraPrecedente = tastiera;
             base.Update(gameTime);
         }
 
