@@ -173,7 +173,7 @@ namespace spazio
         [Fact]
         public void Fine()
         {
-            for (int i = 1; i < 4; i++)
+            for (int i = 1; i < bersagli.Length; i++)
             {
                 bersagli[i].vivo = false;
             }

@@ -47,7 +47,7 @@ namespace spazio
             spriteBatch = new SpriteBatch(GraphicsDevice);
 
             sfondo.texture = Content.Load<Texture2D>("bg");
-            sfondo.posizione = new Vector2(0, 0);
+            sfondo.posizione = Vector2.Zero;
 
             nave.texture = Content.Load<Texture2D>("nave");
             nave.posizione = new Vector2(100, 100);
@@ -56,7 +56,7 @@ namespace spazio
             sparo.texture = Content.Load<Texture2D>("missile");
             sparo.origine = new Vector2(sparo.texture.Width / 2, sparo.texture.Height / 2);
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < bersagli.Length; i++)
             {
                 bersagli[i] = new Oggetto();
                 bersagli[i].texture = Content.Load<Texture2D>("bener");
@@ -166,7 +166,7 @@ namespace spazio
                 sparo.posizione.Y += (float)(Math.Sin(sparo.direzione) * sparo.velocità);
                 sparo.vivo = !inSchermo(sparo);
 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < bersagli.Length; i++)
                     if (bersagli[i].vivo == true)
                     {
                         if (collisione(bersagli[i], sparo) == true)
@@ -187,7 +187,7 @@ namespace spazio
 
             bool tutte_morte = true;
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < bersagli.Length; i++)
                 if (bersagli[i].vivo == true)
                 {
                     bersagli[i].posizione.X += (float)(Math.Cos(bersagli[i].direzione) * bersagli[i].velocità);
@@ -209,7 +209,7 @@ namespace spazio
             spriteBatch.Begin();
 
             disegnatore(sfondo);
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < bersagli.Length; i++)
             {
                 if (bersagli[i].vivo == true)
                 {
